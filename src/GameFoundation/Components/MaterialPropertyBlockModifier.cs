@@ -1,0 +1,106 @@
+using System;
+using UnityEngine;
+
+namespace GameFoundation.Components
+{
+    [ExecuteInEditMode]
+    [RequireComponent(typeof(Renderer))]
+    public class MaterialPropertyBlockModifier : MonoBehaviour
+    {
+        public class ShaderProperty<T>
+        {
+            public string name;
+            public T value;
+        }
+
+        [Serializable]
+        public class ColorProperty : ShaderProperty<Color>
+        {
+        }
+
+        [Serializable]
+        public class RangeProperty : ShaderProperty<float>
+        {
+        }
+
+        [SerializeField] private ColorProperty[] _colorProperties;
+        [SerializeField] private RangeProperty[] _rangeProperties;
+
+        private MeshRenderer _render;
+
+        private static MaterialPropertyBlock _mpb;
+
+        private static MaterialPropertyBlock mpb
+        {
+            get
+            {
+                if (_mpb == null)
+                {
+                    _mpb = new MaterialPropertyBlock();
+                }
+
+                return _mpb;
+            }
+        }
+
+        private void Start()
+        {
+            _render = GetComponent<MeshRenderer>();
+            SetValue(MBPModifierConfigurator);
+        }
+
+        private void SetMpbProperties<T>(ShaderProperty<T>[] properties, Action<string, T> fn)
+        {
+            if (properties == null)
+            {
+                return;
+            }
+
+            foreach (var property in properties)
+            {
+                fn.Invoke(property.name, property.value);
+            }
+        }
+
+        private void SetValue(Action<MaterialPropertyBlock> fn)
+        {
+            _render.GetPropertyBlock(mpb);
+            fn?.Invoke(mpb);
+            _render.SetPropertyBlock(mpb);
+        }
+
+        public void SetValue(string name, Color value)
+        {
+            SetValue(mbp => { mbp.SetColor(name, value); });
+        }
+
+        public void SetValue(string name, float value)
+        {
+            SetValue(mbp => { mbp.SetFloat(name, value); });
+        }
+
+        public void SetMainColor(Color value)
+        {
+            if (_render != null)
+            {
+                SetValue("_Color", value);
+                return;
+            }
+
+            if (_colorProperties == null || _colorProperties.Length == 0)
+            {
+                _colorProperties = new[] {new ColorProperty {name = "_Color", value = value}};
+                return;
+            }
+
+            var mainColorProperty = Array.Find(_colorProperties, colorProperty => colorProperty.name == "_Color");
+            mainColorProperty.value = value;
+        }
+
+        private void MBPModifierConfigurator(MaterialPropertyBlock mpb)
+        {
+            SetMpbProperties(_colorProperties, mpb.SetColor);
+            SetMpbProperties(_rangeProperties, mpb.SetFloat);
+        }
+    }
+}

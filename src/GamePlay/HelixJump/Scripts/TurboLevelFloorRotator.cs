@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+using GameFramework;
+namespace GamePlay.HelixJump.Scripts
+{
+    [CreateAssetMenu(fileName = "TurboLevelFloorRotator", menuName = "HelixJump/TurboLevelFloorRotator")]
+    public class TurboLevelFloorRotator : AbstractTurboFloorRotator
+    {
+
+        /// <summary>
+        /// Works only with level game plays. Half the level id, rounded to even: level 5 gives 2,
+        /// level 7 gives 4.
+        /// </summary>
+        protected override int GenerateRange(AbstractBaseGamePlay gamePlay, int serialNum)
+        {
+            var casted = gamePlay as AbstractBaseLevelGamePlay;
+            if (casted == null)
+            {
+                throw new Exception("TurboLevelFloorRotator is for AbstractBaseLeveGamePlay");
+            }
+            return Mathf.RoundToInt((float)casted.curLevelId / 2);
+        }
+    }
+
+}
