@@ -3,7 +3,6 @@ using UnityEngine;
 using GameFramework;
 using GameFoundation.Extension;
 using GameFoundation.Components;
-using GameFramework.UI;
 using DG.Tweening;
 
 namespace GamePlay.HelixJump.Scripts

@@ -1,0 +1,7 @@
+namespace GameFramework
+{
+    public interface IFactory<T>
+    {
+        T Create();
+    }
+}
