@@ -23,7 +23,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {
             var operation = new AsyncOperation();
-            Engine.After(0, () =>
+            Engine.After(Engine.FrameTime, () =>
             {
                 Engine.LoadScene(sceneBuildIndex, buildScenes[sceneBuildIndex]);
                 operation.isDone = true;

@@ -47,6 +47,11 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, false) { }
 
+        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
+        {
+            foreach (var type in components.Where(t => t != typeof(RectTransform))) AddComponent(type);
+        }
+
         internal GameObject(string name, bool rect)
         {
             this.name = name;

@@ -11,6 +11,9 @@ namespace UnityEngine
 
     public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 
+    [Flags]
+    public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionZ = 8 }
+
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
@@ -29,6 +32,8 @@ namespace UnityEngine
                 }
                 body.velocity += body.pendingChange + (body.useGravity ? gravity * dt : Vector3.zero);
                 body.pendingChange = Vector3.zero;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionX) != 0) body.velocity.x = 0;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0) body.velocity.z = 0;
                 var w = body.angularVelocity;
                 if (w.magnitude > 0) body.transform.rotation = Quaternion.AngleAxis(w.magnitude * Mathf.Rad2Deg * dt, w) * body.transform.rotation;
 
@@ -68,6 +73,11 @@ namespace UnityEngine
                 if (distance >= radius) continue;
 
                 var normal = distance > 1e-4f ? (center - closest) / distance : Vector3.up;
+                // A body held in x and z can only be pushed up or down.
+                if (body.constraints != RigidbodyConstraints.None)
+                {
+                    normal = Mathf.Abs(normal.y) > 0.5f ? new Vector3(0, Math.Sign(normal.y), 0) : Vector3.zero;
+                }
                 var otherBody = box.GetComponent<Rigidbody>();
                 var relative = (otherBody == null ? Vector3.zero : otherBody.velocity) - body.velocity;
                 var into = Vector3.Dot(body.velocity, normal);
@@ -95,6 +105,7 @@ namespace UnityEngine
         public bool useGravity = true;
         public bool detectCollisions = true;
         public RigidbodyInterpolation interpolation;
+        public RigidbodyConstraints constraints;
         [SerializeField] private bool _isKinematic;
         internal Vector3 pendingChange;
         internal HashSet<Collider> touching = new HashSet<Collider>();

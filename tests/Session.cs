@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GamePlay.HelixJump.Scripts;
+using HelixJump;
+using Start;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One start of the game through the console host, with its own saved progress file, and what
+    /// it printed.
+    /// </summary>
+    public sealed class Session : IDisposable
+    {
+        private readonly TextWriter _console = Console.Out;
+        private readonly StringWriter _log = new StringWriter();
+        private readonly Host _host;
+
+        public string Prefs { get; }
+        public string Screen { get; private set; }
+        public string Log => _log.ToString();
+
+        /// <param name="saved">the saved progress, as lines "key=value", or null for a new player</param>
+        /// <param name="prefs">the progress file of an earlier session, to start again on it</param>
+        public Session(string saved = null, string prefs = null, int seed = 1)
+        {
+            Prefs = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
+            if (saved != null) File.WriteAllText(Prefs, saved.Replace(' ', '\n'));
+            // A new process starts with fresh statics; in one test process they are cleared here.
+            Static(typeof(PlayerModel), "_instance").SetValue(null, null);
+            ((System.Collections.IDictionary)Static(typeof(FloorExtension), "_floorPoolDic").GetValue(null)).Clear();
+            ((HashSet<string>)Static(typeof(UnityPurchasing), "_granted").GetValue(null)).Clear();
+            GoogleMobileAds.Api.MobileAds.FailLoadsForTest(false);
+            UnityEngine.Random.InitState(seed);
+            Console.SetOut(_log);
+            _host = Host.Boot(Prefs);
+            Screen = _host.Screen();
+        }
+
+        private static FieldInfo Static(Type type, string name) => type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
+
+        public string Do(params string[] commands)
+        {
+            foreach (var command in commands) Screen = _host.Run(command);
+            return Screen;
+        }
+
+        /// <summary>The screen line that starts with the label, without it; null when not shown.</summary>
+        public string Line(string label) =>
+            Screen.Split('\n').FirstOrDefault(l => l.StartsWith(label + ": "))?.Substring(label.Length + 2);
+
+        public string Text(string name)
+        {
+            var texts = Line("texts") ?? "";
+            var start = texts.IndexOf(name + "=\"", StringComparison.Ordinal);
+            return start < 0 ? null : texts.Substring(start + name.Length + 2).Split('"')[0];
+        }
+
+        public bool Shows(string button) => (Line("buttons") ?? "").Contains($"[{button}]");
+
+        public float BallY => float.Parse(Line("ball").Substring(2), CultureInfo.InvariantCulture);
+
+        public string Ring(int floor) => Line($"floor {floor}")?.Replace(" ", "");
+
+        /// <summary>Turns slot k of the floor under the ball to the ball.</summary>
+        public void Turn(int slot) => Do($"drag {40 * slot}");
+
+        /// <summary>Turns a gap of the floor under the ball to it, one with what is wanted on the
+        /// floor after, and waits until the ball is past that floor.</summary>
+        public void FallThrough(string wantBelow = "S.")
+        {
+            var ring = Ring(1);
+            var below = Ring(2) ?? "end";
+            var slot = Enumerable.Range(0, 12).First(k => ring[k] == '.' && (below == "end" || wantBelow.Contains(below[k])));
+            Turn(slot);
+            for (var i = 0; i < 40 && Ring(1) == ring; i++) Do("wait 0.05");
+            Assert.NotEqual(ring, Ring(1));
+        }
+
+        /// <summary>Lands the ball on a danger sector (falling through safe floors to find one) and
+        /// waits for the fail popup.</summary>
+        public void Die()
+        {
+            while (!Ring(1).Contains('D')) FallThrough();
+            Turn(Ring(1).IndexOf('D'));
+            Do("wait 2.5");
+        }
+
+        /// <summary>Falls through every floor left and lands on the end floor.</summary>
+        public void PlayToEnd()
+        {
+            while (Ring(1) != "end") FallThrough();
+            Do("wait 1.5");
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_console);
+            File.Delete(Prefs);
+        }
+    }
+}
