@@ -130,7 +130,7 @@ namespace Start
                               .Concat(Engine.Live<Transform>().Where(t => t.CompareTag("Destination") && t.position.y < y - 0.1f)
                                             .Select(t => (t.position.y, ring: "end")))
                               .OrderByDescending(f => f.y).Take(2).ToArray();
-            for (var i = 0; i < below.Length; i++) s.AppendLine($"floor {i + 1}: {below[i].ring}");
+            for (var i = 0; i < below.Length; i++) s.AppendLine($"floor {i + 1}: y={below[i].y:F2} {below[i].ring}");
             return s.ToString();
         }
 
@@ -151,7 +151,7 @@ namespace Start
                     Math.Abs(Mathf.Repeat(Angle(ball) + slot * 30 + o - p.angle + 180, 360) - 180) < 15)).ToArray();
                 slots.Add(hits.Length == 0 ? '.' : hits.Any(h => h.danger) ? 'D' : 'S');
             }
-            return string.Join(" ", slots);
+            return new string(slots.ToArray());
         }
     }
 }

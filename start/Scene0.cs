@@ -103,9 +103,12 @@ namespace Start
                 "_ratePanelPopupLevel", 3, "_ratePanel", ratePanel,
                 "_androidStrategy", new GamePanelController.PlatformStrategyConfig {restartCnt = 3, playDuration = 120},
                 "_iosStrategy", new GamePanelController.PlatformStrategyConfig {restartCnt = 3, playDuration = 120});
+            // The popup's buttons close it as they start the next round.
             restart.onClick.AddListener(panel.RestartCurGamePlay);
+            restart.onClick.AddListener(() => relive.gameObject.SetActive(false));
             relive.onClick.AddListener(panel.ReliveCurGamePlay);
             next.onClick.AddListener(panel.NextLevelCurGamePlay);
+            next.onClick.AddListener(() => next.gameObject.SetActive(false));
             home.onClick.AddListener(panel.OnHomeBtnClick);
             home.onClick.AddListener(() =>
             {

@@ -28,7 +28,7 @@ namespace Game.Tests
         [Fact]
         public void ReliveButtonPlaysTheRewardSoundAndTogglesTheClickSound()
         {
-            using var s = new Session();
+            using var s = new Session("curLevel=3");
             s.Do("wait 0.1", "click Setting");
             Assert.Contains("sound: button", s.Log);
             Assert.DoesNotContain("sound: reward_video", s.Log);

@@ -57,16 +57,18 @@ namespace Game.Tests
 
         public string Text(string name)
         {
-            var texts = Line("texts") ?? "";
-            var start = texts.IndexOf(name + "=\"", StringComparison.Ordinal);
-            return start < 0 ? null : texts.Substring(start + name.Length + 2).Split('"')[0];
+            var texts = " " + Line("texts");
+            var start = texts.IndexOf($" {name}=\"", StringComparison.Ordinal);
+            return start < 0 ? null : texts.Substring(start + name.Length + 3).Split('"')[0];
         }
 
         public bool Shows(string button) => (Line("buttons") ?? "").Contains($"[{button}]");
 
         public float BallY => float.Parse(Line("ball").Substring(2), CultureInfo.InvariantCulture);
 
-        public string Ring(int floor) => Line($"floor {floor}")?.Replace(" ", "");
+        public string Ring(int floor) => Line($"floor {floor}")?.Split(' ')[1];
+
+        public float FloorY(int floor) => float.Parse(Line($"floor {floor}").Split(' ')[0].Substring(2), CultureInfo.InvariantCulture);
 
         /// <summary>Turns slot k of the floor under the ball to the ball.</summary>
         public void Turn(int slot) => Do($"drag {40 * slot}");
@@ -77,17 +79,25 @@ namespace Game.Tests
         {
             var ring = Ring(1);
             var below = Ring(2) ?? "end";
-            var slot = Enumerable.Range(0, 12).First(k => ring[k] == '.' && (below == "end" || wantBelow.Contains(below[k])));
-            Turn(slot);
-            for (var i = 0; i < 40 && Ring(1) == ring; i++) Do("wait 0.05");
-            Assert.NotEqual(ring, Ring(1));
+            var gaps = Enumerable.Range(0, 12).Where(k => ring[k] == '.').ToArray();
+            var y = FloorY(1);
+            Turn(gaps.FirstOrDefault(k => below == "end" || wantBelow.Contains(below[k]), gaps[0]));
+            for (var i = 0; i < 40 && FloorY(1) == y; i++) Do("wait 0.05");
+            Assert.NotEqual(y, FloorY(1));
+            // Still in the air: what is under the ball now can be turned away.
+            var next = Ring(1);
+            if (next != "end" && !wantBelow.Contains(next[0])) Turn(next.ToList().FindIndex(c => wantBelow.Contains(c)));
+            Do("wait 0.03");
         }
 
         /// <summary>Lands the ball on a danger sector (falling through safe floors to find one) and
         /// waits for the fail popup.</summary>
+        public string ScoreAtDeath { get; private set; }
+
         public void Die()
         {
             while (!Ring(1).Contains('D')) FallThrough();
+            ScoreAtDeath = Text("Score");
             Turn(Ring(1).IndexOf('D'));
             Do("wait 2.5");
         }

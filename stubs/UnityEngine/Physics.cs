@@ -68,7 +68,8 @@ namespace UnityEngine
                                           Mathf.Clamp(local.z, -half.z, half.z));
                 var closest = box.transform.TransformPoint(clamped + box.center);
                 var distance = (center - closest).magnitude;
-                if (distance >= radius + Skin) continue;
+                // A touch goes on while within the skin, and starts only on contact.
+                if (distance >= radius + Skin || distance >= radius && !body.touching.Contains(box)) continue;
                 touching.Add(box);
                 if (distance >= radius) continue;
 
