@@ -147,7 +147,7 @@ namespace Start
             var slots = new List<char>();
             for (var slot = 0; slot < 12; slot++)
             {
-                var hits = pieces.Where(p => new[] {-9f, 0f, 9f}.Any(o =>
+                var hits = pieces.Where(p => new[] {-11f, 0f, 11f}.Any(o =>
                     Math.Abs(Mathf.Repeat(Angle(ball) + slot * 30 + o - p.angle + 180, 360) - 180) < 15)).ToArray();
                 slots.Add(hits.Length == 0 ? '.' : hits.Any(h => h.danger) ? 'D' : 'S');
             }

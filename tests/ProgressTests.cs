@@ -32,6 +32,9 @@ namespace Game.Tests
             {
                 first.Do("wait 0.1", "click Sound");
                 Assert.Equal(0, AudioListener.volume);
+                var heard = first.Log;
+                first.Do("click Setting");
+                Assert.Equal(heard, first.Log);
                 prefs = File.ReadAllText(first.Prefs);
             }
             using var second = new Session(prefs.Replace('\n', ' ').Trim());

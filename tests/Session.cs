@@ -7,7 +7,9 @@ using System.Reflection;
 using GamePlay.HelixJump.Scripts;
 using HelixJump;
 using Start;
+using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -96,10 +98,14 @@ namespace Game.Tests
 
         public void Die()
         {
-            while (!Ring(1).Contains('D')) FallThrough();
-            ScoreAtDeath = Text("Score");
-            Turn(Ring(1).IndexOf('D'));
-            Do("wait 2.5");
+            // Where sectors are not on the 30-degree grid, a D slot may only graze danger: again.
+            for (var i = 0; i < 10 && Text("ResultScore") == null; i++)
+            {
+                while (!Ring(1).Contains('D')) FallThrough();
+                ScoreAtDeath = Text("Score");
+                Do($"drag {40 * Ring(1).IndexOf('D') + new[] {0, 13, -13, 20, -20}[i % 5]}");
+                Do("wait 2.5");
+            }
         }
 
         /// <summary>Falls through every floor left and lands on the end floor.</summary>
@@ -108,6 +114,14 @@ namespace Game.Tests
             while (Ring(1) != "end") FallThrough();
             Do("wait 1.5");
         }
+
+        /// <summary>Every object of both scenes with that name, inactive ones too.</summary>
+        public static GameObject[] Objects(string name) => new[] {0, 1}
+            .SelectMany(i => SceneManager.GetSceneByBuildIndex(i).GetRootGameObjects())
+            .SelectMany(root => root.GetComponentsInChildren<Transform>(true))
+            .Where(t => t.name == name).Select(t => t.gameObject).ToArray();
+
+        public static T Find<T>(string name) => Objects(name).Single().GetComponent<T>();
 
         public void Dispose()
         {

@@ -95,7 +95,10 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public void PlayOneShot(AudioClip clip) => Debug.Log($"sound: {(clip == null ? "none" : clip.name)}");
+        public void PlayOneShot(AudioClip clip)
+        {
+            if (AudioListener.volume > 0) Debug.Log($"sound: {(clip == null ? "none" : clip.name)}");
+        }
     }
 
     public static class AudioListener
