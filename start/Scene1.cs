@@ -50,7 +50,7 @@ namespace Start
             cylinder.Add<MaterialPropertyBlockModifier>();
             var floorGroup = Obj("FloorGroup", root.transform);
             var topFloorPos = Obj("TopFloorPos", root.transform);
-            var topFloor = Floor("TopFloor", "SSSSSSSSSS..", floorGroup.transform);
+            var topFloor = Floor("TopFloor", "SSRSSSSSSM..", floorGroup.transform);
             var endFloor = Obj("EndFloor", floorGroup.transform, false);
             endFloor.tag = "Destination";
             endFloor.Add<BoxCollider>("size", new Vector3(4, 0.2f, 4));

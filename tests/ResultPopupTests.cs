@@ -19,7 +19,7 @@ namespace Game.Tests
 
             s.Do("click Restart", "wait 0.1");
             Assert.Equal("0", s.Text("Score"));
-            Assert.Equal("SSSSSSSSSS..", s.Ring(1));
+            Assert.Equal("SSSSSSSSSD..", s.Ring(1));
             Assert.True(s.BallY > 0.5f);
             Assert.False(s.Shows("Restart"));
         }
