@@ -30,15 +30,17 @@ namespace Game.Tests
 
         /// <param name="saved">the saved progress, as lines "key=value", or null for a new player</param>
         /// <param name="prefs">the progress file of an earlier session, to start again on it</param>
-        public Session(string saved = null, string prefs = null, int seed = 1)
+        /// <param name="beforeStart">the test's own calls to the stand-ins before the game starts</param>
+        public Session(string saved = null, string prefs = null, int seed = 1, Action beforeStart = null)
         {
             Prefs = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
             if (saved != null) File.WriteAllText(Prefs, saved.Replace(' ', '\n'));
             // A new process starts with fresh statics; in one test process they are cleared here.
             Static(typeof(PlayerModel), "_instance").SetValue(null, null);
             ((System.Collections.IDictionary)Static(typeof(FloorExtension), "_floorPoolDic").GetValue(null)).Clear();
-            ((HashSet<string>)Static(typeof(UnityPurchasing), "_granted").GetValue(null)).Clear();
+            UnityPurchasing.ResetForTest();
             GoogleMobileAds.Api.MobileAds.FailLoadsForTest(false);
+            beforeStart?.Invoke();
             UnityEngine.Random.InitState(seed);
             Console.SetOut(_log);
             _host = Host.Boot(Prefs);
@@ -127,6 +129,7 @@ namespace Game.Tests
         {
             Console.SetOut(_console);
             File.Delete(Prefs);
+            Assert.DoesNotContain("exception:", Log);
         }
     }
 }

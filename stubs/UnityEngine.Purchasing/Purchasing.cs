@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), a billing service that is not rebuilt. The store
 // owns nothing and answers every purchase unpaid; only a test's own call to GrantForTest can give
-// a product. Not Unity IAP: written from how the game calls it.
+// a product (or to CancelForTest make the player cancel). Not Unity IAP: written from how the game
+// calls it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,7 +44,7 @@ namespace UnityEngine.Purchasing
     public class Product
     {
         public ProductDefinition definition { get; internal set; }
-        public bool hasReceipt { get; internal set; }
+        public bool hasReceipt => UnityPurchasing.granted.Contains(definition.id);
         public bool availableToPurchase => true;
     }
 
@@ -86,14 +87,25 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        private static readonly HashSet<string> _granted = new HashSet<string>();
+        internal static readonly HashSet<string> granted = new HashSet<string>();
+        private static readonly HashSet<string> _cancelled = new HashSet<string>();
 
         /// <summary>For a test's own call only: the store then owns the product and sells it.</summary>
-        public static void GrantForTest(string productId) => _granted.Add(productId);
+        public static void GrantForTest(string productId) => granted.Add(productId);
+
+        /// <summary>For a test's own call only: the player cancels the purchase of the product.</summary>
+        public static void CancelForTest(string productId) => _cancelled.Add(productId);
+
+        /// <summary>For a test's own call only: back to a store that owns nothing.</summary>
+        public static void ResetForTest()
+        {
+            granted.Clear();
+            _cancelled.Clear();
+        }
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var store = new Store(listener, builder.products);
+            var store = new Store(listener, builder.products.ToArray());
             Debug.Log($"store: initialized with {string.Join(", ", builder.products.Select(p => p.definition.id))}");
             listener.OnInitialized(store, store);
         }
@@ -102,11 +114,10 @@ namespace UnityEngine.Purchasing
         {
             private readonly IStoreListener _listener;
 
-            public Store(IStoreListener listener, List<Product> products)
+            public Store(IStoreListener listener, Product[] products)
             {
                 _listener = listener;
-                products.ForEach(p => p.hasReceipt = _granted.Contains(p.definition.id));
-                this.products = new ProductCollection {all = products.ToArray()};
+                this.products = new ProductCollection {all = products};
             }
 
             public ProductCollection products { get; }
@@ -114,17 +125,17 @@ namespace UnityEngine.Purchasing
             /// <summary>The store's answer comes a second later, as from its dialog.</summary>
             public void InitiatePurchase(Product product)
             {
-                var paid = _granted.Contains(product.definition.id);
-                Debug.Log($"store: purchase {product.definition.id} -> {(paid ? "paid" : "unpaid")}");
+                var id = product.definition.id;
+                var answer = _cancelled.Contains(id) ? "cancelled" : granted.Contains(id) ? "paid" : "unpaid";
+                Debug.Log($"store: purchase {id} -> {answer}");
                 Engine.After(1, () =>
                 {
-                    if (!paid)
+                    if (answer == "paid")
                     {
-                        _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                        _listener.ProcessPurchase(new PurchaseEventArgs {purchasedProduct = product});
                         return;
                     }
-                    product.hasReceipt = true;
-                    _listener.ProcessPurchase(new PurchaseEventArgs {purchasedProduct = product});
+                    _listener.OnPurchaseFailed(product, answer == "cancelled" ? PurchaseFailureReason.UserCancelled : PurchaseFailureReason.PaymentDeclined);
                 });
             }
         }
