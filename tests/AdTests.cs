@@ -47,6 +47,8 @@ namespace Game.Tests
             s.Do("click Relive");
             Assert.Contains("ads: rewarded video shown", s.Log);
             Assert.Contains("analytics: normal_rv", s.Log);
+            // The reward is posted to the ad component's next Update.
+            Assert.True(s.Shows("Relive"));
             s.Do("wait 0.05");
             Assert.False(s.Shows("Relive"));
             Assert.False(s.Shows("Restart"));

@@ -32,6 +32,7 @@ namespace Game.Tests
             s.Die();
             Assert.Equal("BEST 14", s.Text("BestScore"));
             Assert.Equal(14, PlayerModel.instance.endlessModeBestScore.Value);
+            Assert.Contains("analytics: normal_endless_reached 14", s.Log);
         }
 
         [Fact]
