@@ -139,7 +139,6 @@ namespace UnityEngine
     {
         public const float Deg2Rad = (float)(Math.PI / 180);
         public const float Rad2Deg = (float)(180 / Math.PI);
-        public static float Min(float a, float b) => Math.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Abs(float a) => Math.Abs(a);
         public static int Abs(int a) => Math.Abs(a);
@@ -154,7 +153,6 @@ namespace UnityEngine
         private static System.Random _random = new System.Random();
         public static void InitState(int seed) { _random = new System.Random(seed); }
         public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
-        public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
         public static float value => (float)_random.NextDouble();
     }
 }
