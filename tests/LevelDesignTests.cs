@@ -1,3 +1,4 @@
+using System.Linq;
 using GamePlay.HelixJump.Scripts;
 using UnityEngine;
 using Xunit;
@@ -18,6 +19,20 @@ namespace Game.Tests
             Assert.Equal(9, design.GetLevelFloorNum(1));
             Assert.Equal(-1, design.GetLevelFloorNum(0));
             Assert.Equal(-1, design.GetLevelFloorNum(2));
+        }
+
+        [Fact]
+        public void EachStageOfALevelComesInARandomOrder()
+        {
+            // Level 3 queues one easy floor, then two medium ones, before they are shuffled.
+            var firsts = Enumerable.Range(1, 5).Select(seed =>
+            {
+                using var s = new Session("curLevel=3", seed: seed);
+                s.Do("click Level", "wait 0.1");
+                return Session.Objects("FloorGroup")[0].transform.GetChild(1).name;
+            }).ToArray();
+            Assert.Contains(firsts, name => name.StartsWith("Medium"));
+            Assert.Contains(firsts, name => name.StartsWith("Easy"));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using System.Linq;
 using Debug = UnityEngine.Debug;
 using GameFramework;
 
@@ -69,10 +70,7 @@ namespace GamePlay.HelixJump.Scripts
                 }
             }
             // Randomizes the order within this stage only.
-            _tmpFloors.Sort((a, b) =>
-            {
-                return UnityEngine.Random.Range(-1, 1);
-            });
+            _tmpFloors = _tmpFloors.OrderBy(floor => UnityEngine.Random.value).ToList();
             foreach (var floor in _tmpFloors)
             {
                 _originFloorQueue.Enqueue(floor);
