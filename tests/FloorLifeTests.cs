@@ -63,6 +63,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondStartRentsItsFloorsFromNewPools()
+        {
+            using (var first = new Session())
+            {
+                first.Do("wait 0.1", "click Level", "wait 0.5");
+                first.FallThrough();
+                first.FallThrough();
+                first.Do("wait 1.2");
+            }
+            using var second = new Session();
+            second.Do("wait 0.1", "click Level", "wait 0.5");
+            second.FallThrough();
+            Assert.Equal("1", second.Text("Score"));
+        }
+
+        [Fact]
         public void EachRoundTakesOneThemeForEveryPart()
         {
             using var s = new Session();

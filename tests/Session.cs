@@ -35,9 +35,8 @@ namespace Game.Tests
         {
             Prefs = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
             if (saved != null) File.WriteAllText(Prefs, saved.Replace(' ', '\n'));
-            // A new process starts with fresh statics; in one test process they are cleared here.
+            // A new process starts with a fresh player model; in one test process it is cleared here.
             Static(typeof(PlayerModel), "_instance").SetValue(null, null);
-            ((System.Collections.IDictionary)Static(typeof(FloorExtension), "_floorPoolDic").GetValue(null)).Clear();
             UnityPurchasing.ResetForTest();
             GoogleMobileAds.Api.MobileAds.FailLoadsForTest(false);
             beforeStart?.Invoke();

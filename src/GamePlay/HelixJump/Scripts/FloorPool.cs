@@ -11,6 +11,8 @@ namespace GamePlay.HelixJump.Scripts
         private readonly Floor _origin;
         private UnityEngine.Transform _root;
 
+        public UnityEngine.Transform root => _root;
+
         public FloorPool(Floor origin)
         {
             var name = string.Format("[{0} Pool]", origin.name);
