@@ -43,7 +43,7 @@ namespace GamePlay.HelixJump.Scripts
             var curRotationAngle = _lastRotationAngle + angle * _lastDirection;
 
             // 旋转角大于阈值后需要重新随机一个旋转方向
-            if (Mathf.Abs(curRotationAngle - _lastRotationAngle) > _threshold)
+            if (Mathf.Abs(curRotationAngle - _originRotationAngle) > _threshold)
             {
                 _lastDirection = -_lastDirection;
                 curRotationAngle = _lastRotationAngle + angle * _lastDirection;

@@ -28,6 +28,7 @@ namespace GamePlay.HelixJump.Scripts
         private float _lastCollisionEnterTime;
         private Color _color;
         private static DecalPool _decalPool;
+        private static readonly Vector3 _defaultGravity = Physics.gravity;
         private Vector3 _originGravity;
         private Vector3 _gravity;
         private bool _stopAccelerate;
@@ -60,9 +61,9 @@ namespace GamePlay.HelixJump.Scripts
         private void Start()
         {
             _rigidbody = GetComponent<Rigidbody>();
-            // Changes global Physics.gravity, so every rigidbody in the scene is affected, and
-            // each Start multiplies it again.
-            _originGravity = Physics.gravity * _gravityScale;
+            // Changes global Physics.gravity, so every rigidbody in the scene is affected; it is
+            // scaled from the engine's default, so a later Start does not multiply it again.
+            _originGravity = _defaultGravity * _gravityScale;
             Physics.gravity = _originGravity;
             _gravity = _originGravity;
             _lastCollisionEnterTime = Time.time;
@@ -178,8 +179,8 @@ namespace GamePlay.HelixJump.Scripts
             _stopAccelerate = false;
             _rigidbody.isKinematic = false;
             _rigidbody.detectCollisions = true;
-            // A zero velocity change does nothing, so the ball keeps any velocity it already has.
-            _rigidbody.AddForce(Vector3.zero, ForceMode.VelocityChange);
+            // Cancels whatever velocity the ball still has.
+            _rigidbody.AddForce(-_rigidbody.velocity, ForceMode.VelocityChange);
         }
 
         public void GodMode()

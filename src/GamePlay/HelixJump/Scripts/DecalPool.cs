@@ -2,6 +2,7 @@ using UniRx;
 using UniRx.Toolkit;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GamePlay.HelixJump.Scripts
 {
@@ -65,6 +66,23 @@ namespace GamePlay.HelixJump.Scripts
                 Return(pair.Item1);
             }
             _decalsRented.Clear();
+        }
+
+        /// <summary>
+        /// Returns these rented decals and takes them out of the lifetime queue.
+        /// </summary>
+        public void Return(SpriteRenderer[] decals)
+        {
+            var kept = _decalsRented.Where(pair => !decals.Contains(pair.Item1)).ToArray();
+            _decalsRented.Clear();
+            foreach (var pair in kept)
+            {
+                _decalsRented.Enqueue(pair);
+            }
+            foreach (var decal in decals)
+            {
+                Return(decal);
+            }
         }
 
         /// <summary>

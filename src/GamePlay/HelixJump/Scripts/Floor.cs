@@ -188,9 +188,8 @@ namespace GamePlay.HelixJump.Scripts
                 item.Reset();
             }
             var decalList = GetComponentsInChildren<SpriteRenderer>();
-            // Hands back as many of the oldest rented decals as there are sprite renderers under
-            // this floor.
-            Ball.decalPool.Return(decalList.Length);
+            // Hands back the decals under this floor.
+            Ball.decalPool.Return(decalList);
         }
 
        
