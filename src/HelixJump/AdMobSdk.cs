@@ -71,7 +71,7 @@ namespace HelixJump
         /// locked because the events can arrive on other threads.
         /// </summary>
         private List<Action> _fnList = new List<Action>();
-        private IdConfig _curIdConfig;
+        private IdConfig _curIdConfig = new IdConfig();
 
 
         public override bool isInterstitialAdReady
@@ -103,8 +103,7 @@ namespace HelixJump
 
         /// <summary>
         /// Only Android and iPhone choose a config. On any other platform, the editor included,
-        /// _curIdConfig stays null unless set elsewhere, and the Initialize call below dereferences
-        /// it.
+        /// _curIdConfig stays empty, so no ad is set up.
         /// </summary>
         private void Awake()
         {
@@ -354,6 +353,7 @@ namespace HelixJump
 
             _banner.Hide();
             _banner.Destroy();
+            _banner = null;
         }
 
         public override void DestroyInterstitial()
@@ -367,6 +367,7 @@ namespace HelixJump
             // once the interstitial is rebuilt.
             OnInterstitialAdClose = null;
             _interstitial.Destroy();
+            _interstitial = null;
         }
 
         public override void HideBanner()

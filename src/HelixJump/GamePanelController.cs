@@ -103,8 +103,8 @@ namespace HelixJump {
         /// interstitial.
         /// </summary>
         public bool willShowPopupAd =>
-            _adSdk.isInterstitialAdReady && _curReplayCnt >= _curStrategyCfg.restartCnt ||
-            Time.time - _curTime > _curStrategyCfg.playDuration;
+            _adSdk.isInterstitialAdReady && (_curReplayCnt >= _curStrategyCfg.restartCnt ||
+            Time.time - _curTime > _curStrategyCfg.playDuration);
 
         private void Awake() {
             _playerModel = PlayerModel.instance;
@@ -151,7 +151,7 @@ namespace HelixJump {
             _adSdk.OnRewardBasedVideoAdClose = OnRewardBasedVideoAdClose;
             _adSdk.OnInterstitialAdClose += OnInterstitialAdClose;
             
-            _curStrategyCfg = _androidStrategy;
+            _curStrategyCfg = Application.platform == RuntimePlatform.IPhonePlayer ? _iosStrategy : _androidStrategy;
         }
 
         /// <summary>
@@ -214,9 +214,9 @@ namespace HelixJump {
 
         private void OnGamePlayResult(bool isWin) {
             
-            // A win that lands exactly on the rate-popup level skips the interstitial, so it does
-            // not stack on the rate panel opened in OnWin.
-            if (!isWin || _playerModel.curLevel.Value != _ratePanelPopupLevel) {
+            // A level-mode win that lands exactly on the rate-popup level skips the interstitial, so
+            // it does not stack on the rate panel opened in OnWin.
+            if (!isWin || !(_curGamePlay is LevelGamePlay) || _playerModel.curLevel.Value != _ratePanelPopupLevel) {
                 TryShowAd();
             }
 
@@ -287,7 +287,7 @@ namespace HelixJump {
                 _playerModel.curTurboLevel.Value++;
             }
             
-            if (_playerModel.curLevel.Value == _ratePanelPopupLevel) {
+            if (_curGamePlay is LevelGamePlay && _playerModel.curLevel.Value == _ratePanelPopupLevel) {
                 _ratePanel.gameObject.SetActive(true);
             }
 
