@@ -98,6 +98,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnyRendererTakesTheMainColourBesideTheColoursItIsGiven()
+        {
+            using var s = new Session();
+            var renderer = new GameObject("Piece").AddComponent<SpriteRenderer>();
+            var mpbm = Engine.Set(renderer.gameObject.AddComponent<GameFoundation.Components.MaterialPropertyBlockModifier>(), "_colorProperties",
+                new[] {new GameFoundation.Components.MaterialPropertyBlockModifier.ColorProperty {name = "_TintColor", value = Color.red}});
+            var block = new MaterialPropertyBlock();
+            mpbm.SetMainColor(Color.red);
+            s.Do("wait 0.05");
+            renderer.GetPropertyBlock(block);
+            Assert.Equal((Color.red, Color.red), (block.GetColor("_Color"), block.GetColor("_TintColor")));
+            mpbm.SetMainColor(Color.white);
+            renderer.GetPropertyBlock(block);
+            Assert.Equal(Color.white, block.GetColor("_Color"));
+        }
+
+        [Fact]
         public void ScreensTallerThanSixteenByNineWidenTheCamera()
         {
             try

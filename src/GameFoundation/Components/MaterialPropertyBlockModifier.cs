@@ -26,7 +26,7 @@ namespace GameFoundation.Components
         [SerializeField] private ColorProperty[] _colorProperties;
         [SerializeField] private RangeProperty[] _rangeProperties;
 
-        private MeshRenderer _render;
+        private Renderer _render;
 
         private static MaterialPropertyBlock _mpb;
 
@@ -45,7 +45,7 @@ namespace GameFoundation.Components
 
         private void Start()
         {
-            _render = GetComponent<MeshRenderer>();
+            _render = GetComponent<Renderer>();
             SetValue(MBPModifierConfigurator);
         }
 
@@ -64,9 +64,11 @@ namespace GameFoundation.Components
 
         private void SetValue(Action<MaterialPropertyBlock> fn)
         {
-            _render.GetPropertyBlock(mpb);
+            // Before Start the renderer is not cached yet, so it is looked up here.
+            var render = _render != null ? _render : GetComponent<Renderer>();
+            render.GetPropertyBlock(mpb);
             fn?.Invoke(mpb);
-            _render.SetPropertyBlock(mpb);
+            render.SetPropertyBlock(mpb);
         }
 
         public void SetValue(string name, Color value)
@@ -94,6 +96,11 @@ namespace GameFoundation.Components
             }
 
             var mainColorProperty = Array.Find(_colorProperties, colorProperty => colorProperty.name == "_Color");
+            if (mainColorProperty == null)
+            {
+                Array.Resize(ref _colorProperties, _colorProperties.Length + 1);
+                mainColorProperty = _colorProperties[_colorProperties.Length - 1] = new ColorProperty {name = "_Color"};
+            }
             mainColorProperty.value = value;
         }
 

@@ -58,6 +58,11 @@ namespace GameFoundation.Components.UI
 
         public void Reset()
         {
+            Rate = 0;
+            if (_images == null)
+            {
+                return;
+            }
             Array.ForEach(_images, img => { img.sprite = _originSprite; });
         }
     }
