@@ -103,12 +103,12 @@ namespace Game.Tests
             using var s = new Session();
             var renderer = new GameObject("Piece").AddComponent<SpriteRenderer>();
             var mpbm = Engine.Set(renderer.gameObject.AddComponent<GameFoundation.Components.MaterialPropertyBlockModifier>(), "_colorProperties",
-                new[] {new GameFoundation.Components.MaterialPropertyBlockModifier.ColorProperty {name = "_TintColor", value = Color.red}});
+                new[] {new GameFoundation.Components.MaterialPropertyBlockModifier.ColorProperty {name = "_TintColor", value = new Color(0, 0, 1)}});
             var block = new MaterialPropertyBlock();
             mpbm.SetMainColor(Color.red);
             s.Do("wait 0.05");
             renderer.GetPropertyBlock(block);
-            Assert.Equal((Color.red, Color.red), (block.GetColor("_Color"), block.GetColor("_TintColor")));
+            Assert.Equal((Color.red, new Color(0, 0, 1)), (block.GetColor("_Color"), block.GetColor("_TintColor")));
             mpbm.SetMainColor(Color.white);
             renderer.GetPropertyBlock(block);
             Assert.Equal(Color.white, block.GetColor("_Color"));
