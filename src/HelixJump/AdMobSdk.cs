@@ -63,7 +63,7 @@ namespace HelixJump
         private RewardBasedVideoAd _rewardBasedVideo;
 
         // reload 后需要从新指定此id
-        private string _curRewardedViedoUnitId;
+        private string _curRewardedVideoUnitId;
         private AdRequest _adReq;
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace HelixJump
             // RewardBasedVideoAd.Instance is a shared singleton, so a second call to this method
             // adds a second set of handlers to the same object.
             _rewardBasedVideo = RewardBasedVideoAd.Instance;
-            _curRewardedViedoUnitId = _curIdConfig.rewardedVideoUnitId;
+            _curRewardedVideoUnitId = _curIdConfig.rewardedVideoUnitId;
 
             // After the video closes, a new video is loaded so that the next show call has one
             // ready.
@@ -195,22 +195,22 @@ namespace HelixJump
 
             _interstitial = new InterstitialAd(_curIdConfig.interstitialUnitId);
             _interstitial.OnAdClosed += GenerateAdCloseHandler(InterstitialLoadAd);
-            _interstitial.OnAdFailedToLoad += OnInterstitalAdFailToLoad;
+            _interstitial.OnAdFailedToLoad += OnInterstitialAdFailToLoad;
 
             InterstitialLoadAd();
         }
 
         /// <summary>
-        /// Retries by method name through Invoke. Renaming ReloadInterstitalAd without updating
+        /// Retries by method name through Invoke. Renaming ReloadInterstitialAd without updating
         /// this string stops the retry and raises no compile error.
         /// </summary>
-        private void OnInterstitalAdFailToLoad(object sender, AdFailedToLoadEventArgs e)
+        private void OnInterstitialAdFailToLoad(object sender, AdFailedToLoadEventArgs e)
         {
             Debug.LogFormat("-----> InterstitalAd load fail : {0}", e.Message);
-            Invoke("ReloadInterstitalAd", _interstitialRetryInterval);
+            Invoke("ReloadInterstitialAd", _interstitialRetryInterval);
         }
 
-        private void ReloadInterstitalAd()
+        private void ReloadInterstitialAd()
         {
             MainThreadInvoke(InterstitialLoadAd);
         }
@@ -272,7 +272,7 @@ namespace HelixJump
 
         private void RewardBasedVideoLoadAd()
         {
-            _rewardBasedVideo.LoadAd(_adReq, _curRewardedViedoUnitId);
+            _rewardBasedVideo.LoadAd(_adReq, _curRewardedVideoUnitId);
         }
 
 

@@ -43,12 +43,12 @@ namespace GameFoundation.Services
             var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
             AddConsumableProducts(builder);
             AddNonConsumableProducts(builder);
-            AddSubscriptProducts(builder);
+            AddSubscriptionProducts(builder);
 
             UnityPurchasing.Initialize(this, builder);
         }
 
-        private void AddSubscriptProducts(ConfigurationBuilder builder)
+        private void AddSubscriptionProducts(ConfigurationBuilder builder)
         {
             if (_curProductConfig.subscriptionProducts == null || _curProductConfig.productNameSubscription == null)
             {

@@ -355,7 +355,7 @@ namespace GamePlay.HelixJump.Scripts
             // One new floor is spawned below for each one passed, so about _maxExistFloor floors
             // stay ahead of the ball.
             LoadNextFloor();
-            StartCameraFlollow(_crossJudgePosY);
+            StartCameraFollow(_crossJudgePosY);
         }
 
 
@@ -533,7 +533,7 @@ namespace GamePlay.HelixJump.Scripts
                 _cylinder.position = pos;
             }
 
-            // Following stops here, and _lastBallPosY is cleared so the next StartCameraFlollow
+            // Following stops here, and _lastBallPosY is cleared so the next StartCameraFollow
             // sets it again.
             _cameraFollow = false;
             _lastBallPosY = 0;
@@ -551,7 +551,7 @@ namespace GamePlay.HelixJump.Scripts
         /// 开始相机跟随小球
         /// </summary>
         /// <param name="posY">同步的posY</param>
-        private void StartCameraFlollow(float posY)
+        private void StartCameraFollow(float posY)
         {
             if (_cameraFollow) return;
             _lastBallPosY = posY;

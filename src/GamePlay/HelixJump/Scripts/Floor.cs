@@ -41,7 +41,7 @@ namespace GamePlay.HelixJump.Scripts
             }
         }
 
-        private TransformState[] _transfromStates;
+        private TransformState[] _transformStates;
 
         public event Action<Floor> onRecycleEv;
 
@@ -59,11 +59,11 @@ namespace GamePlay.HelixJump.Scripts
         {
             _rotators = GetComponentsInChildren<Rotator>();
             _movers = GetComponentsInChildren<Mover>();
-            _transfromStates = new TransformState[transform.childCount];
-            for (int i = 0; i < _transfromStates.Length; i++)
+            _transformStates = new TransformState[transform.childCount];
+            for (int i = 0; i < _transformStates.Length; i++)
             {
                 var trans = transform.GetChild(i);
-                _transfromStates[i] = new TransformState
+                _transformStates[i] = new TransformState
                 {
                     trans = trans,
                     localPos = trans.localPosition,
@@ -86,12 +86,12 @@ namespace GamePlay.HelixJump.Scripts
         /// <summary>
         /// Stops the tweens first so they don't keep moving pieces that physics now drives.
         /// </summary>
-        public void Breakup(float horizonalForce, float angularScale, float duration)
+        public void Breakup(float horizontalForce, float angularScale, float duration)
         {
             OnDisable();
             // Pieces are unparented so they fly apart instead of following the floor.
             transform.DetachChildren();
-            foreach (var item in _transfromStates)
+            foreach (var item in _transformStates)
             {
                 // Off the Obstacle layer, so falling pieces no longer count as obstacles.
                 item.trans.gameObject.layer = LayerMask.NameToLayer("Default");
@@ -110,7 +110,7 @@ namespace GamePlay.HelixJump.Scripts
                 // zero and no force is applied.
                 var dir = Vector3.Normalize(center - item.trans.position);
                 var rb = item.trans.gameObject.TryAddComponent<Rigidbody>();
-                rb.AddForce(dir * horizonalForce, ForceMode.Impulse);
+                rb.AddForce(dir * horizontalForce, ForceMode.Impulse);
                 rb.useGravity = true;
                 rb.angularVelocity = dir * angularScale;
                 rb.interpolation = RigidbodyInterpolation.Extrapolate;
@@ -168,16 +168,16 @@ namespace GamePlay.HelixJump.Scripts
         /// <summary>
         /// Colors every piece before it is thrown apart.
         /// </summary>
-        public void Breakup(Color color, float horizonalforce, float angularScale, float duration)
+        public void Breakup(Color color, float horizontalForce, float angularScale, float duration)
         {
             ChangeColor(color);
-            Breakup(horizonalforce, angularScale, duration);
+            Breakup(horizontalForce, angularScale, duration);
         }
 
         private void Reset()
         {
             
-            foreach (var item in _transfromStates)
+            foreach (var item in _transformStates)
             {
                 var rb = item.trans.GetComponent<Rigidbody>();
                 if (rb != null)

@@ -16,7 +16,7 @@ namespace GamePlay.HelixJump.Scripts
             var casted = gamePlay as AbstractBaseLevelGamePlay;
             if (casted == null)
             {
-                throw new Exception("TurboLevelFloorRotator is for AbstractBaseLeveGamePlay");
+                throw new Exception("TurboLevelFloorRotator is for AbstractBaseLevelGamePlay");
             }
             return Mathf.RoundToInt((float)casted.curLevelId / 2);
         }
