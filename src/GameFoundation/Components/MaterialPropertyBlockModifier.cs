@@ -46,7 +46,7 @@ namespace GameFoundation.Components
         private void Start()
         {
             _render = GetComponent<Renderer>();
-            SetValue(MBPModifierConfigurator);
+            SetValue(ApplyProperties);
         }
 
         private void SetMpbProperties<T>(ShaderProperty<T>[] properties, Action<string, T> fn)
@@ -73,12 +73,12 @@ namespace GameFoundation.Components
 
         public void SetValue(string name, Color value)
         {
-            SetValue(mbp => { mbp.SetColor(name, value); });
+            SetValue(block => { block.SetColor(name, value); });
         }
 
         public void SetValue(string name, float value)
         {
-            SetValue(mbp => { mbp.SetFloat(name, value); });
+            SetValue(block => { block.SetFloat(name, value); });
         }
 
         public void SetMainColor(Color value)
@@ -104,7 +104,7 @@ namespace GameFoundation.Components
             mainColorProperty.value = value;
         }
 
-        private void MBPModifierConfigurator(MaterialPropertyBlock mpb)
+        private void ApplyProperties(MaterialPropertyBlock mpb)
         {
             SetMpbProperties(_colorProperties, mpb.SetColor);
             SetMpbProperties(_rangeProperties, mpb.SetFloat);

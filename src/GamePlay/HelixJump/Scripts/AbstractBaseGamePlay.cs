@@ -411,18 +411,18 @@ namespace GamePlay.HelixJump.Scripts
                 // The "_clone" suffix marks instantiated particles so later theme changes find and
                 // reuse them instead of instantiating again.
                 var particleName = $"{colorGroup.particle.name}_clone";
-                var partTrans = FindParticle(particleName);
-                if (partTrans == null)
+                var particle = FindParticle(particleName);
+                if (particle == null)
                 {
-                    partTrans = Instantiate(colorGroup.particle);
-                    partTrans.name = particleName;
-                    partTrans.transform.SetParent(_bgParticleRoot, false);
+                    particle = Instantiate(colorGroup.particle);
+                    particle.name = particleName;
+                    particle.transform.SetParent(_bgParticleRoot, false);
                 }
 
                 // The prefab's position is read as a point local to the background and turned into
                 // world space.
                 var worldPos = _background.transform.TransformPoint(colorGroup.particle.transform.position);
-                partTrans.transform.position = worldPos;
+                particle.transform.position = worldPos;
             }
 
             _cylinder.GetComponent<MaterialPropertyBlockModifier>().SetMainColor(colorGroup.cylinder);

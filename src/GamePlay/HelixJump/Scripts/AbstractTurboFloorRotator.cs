@@ -26,11 +26,11 @@ namespace GamePlay.HelixJump.Scripts
             var rotationRange = GenerateRange(gamePlay, serialNum);
 
             // 旋转量
-            var beyond1 = Mathf.Min(_rotationMiddleFactor,
+            var minAngle = Mathf.Min(_rotationMiddleFactor,
                 _rotationMinFactor + rotationRange);
-            var beyond2 = Mathf.Min(_rotationMaxFactor,
+            var maxAngle = Mathf.Min(_rotationMaxFactor,
                 _rotationMiddleFactor + rotationRange);
-            var angle = UnityEngine.Random.Range(beyond1, beyond2);
+            var angle = UnityEngine.Random.Range(minAngle, maxAngle);
 
             // 旋转方向
             var rand = UnityEngine.Random.value;

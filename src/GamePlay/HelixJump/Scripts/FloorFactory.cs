@@ -58,10 +58,10 @@ namespace GamePlay.HelixJump.Scripts
             foreach (var probItem in probItems)
             {
                 // prob_id is a 0-based index into the difficulty array.
-                var tmpDifficultItem = _difficultyDefine[probItem.prob_id];
+                var difficultyItem = _difficultyDefine[probItem.prob_id];
                 for (int i = 0; i < probItem.num; i++)
                 {
-                    var floor = randFn(tmpDifficultItem);
+                    var floor = randFn(difficultyItem);
                     if (floor == null)
                     {
                         throw new Exception(string.Format("LevelDesign probid {0} contain null item!", probItem.prob_id));

@@ -13,12 +13,12 @@ namespace GamePlay.HelixJump.Scripts
         /// </summary>
         protected override int GenerateRange(AbstractBaseGamePlay gamePlay, int serialNum)
         {
-            var casted = gamePlay as AbstractBaseLevelGamePlay;
-            if (casted == null)
+            var levelGamePlay = gamePlay as AbstractBaseLevelGamePlay;
+            if (levelGamePlay == null)
             {
                 throw new Exception("TurboLevelFloorRotator is for AbstractBaseLevelGamePlay");
             }
-            return Mathf.RoundToInt((float)casted.curLevelId / 2);
+            return Mathf.RoundToInt((float)levelGamePlay.curLevelId / 2);
         }
     }
 
