@@ -11,7 +11,7 @@ public class AdjustInitializer : MonoBehaviour {
 
     private void Awake()
     {
-        var adjust = GetComponent<com.adjust.sdk.Adjust>();
+        var adjust = GetComponent<Adjust>();
         string token = null;
 #if UNITY_IOS&&!UNITY_EDITOR
         token = _iosId;

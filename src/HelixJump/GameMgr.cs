@@ -46,7 +46,7 @@ namespace HelixJump
             ServiceLocator.audioService = new SimpleAudioService(audioSource);
 
             // 初始化DOTween
-            DG.Tweening.DOTween.Init(false, false, LogBehaviour.ErrorsOnly);
+            DOTween.Init(false, false, LogBehaviour.ErrorsOnly);
 
             // 按钮音效
             foreach (Button button in _canvas.GetComponentsInChildren<Button>(true))

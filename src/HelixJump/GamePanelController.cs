@@ -250,8 +250,7 @@ namespace HelixJump {
         }
 
         private void UpdateLevelProgress() {
-            if (!(_curGamePlay is AbstractBaseLevelGamePlay)) return;
-            var gamePlay = _curGamePlay as AbstractBaseLevelGamePlay;
+            if (!(_curGamePlay is AbstractBaseLevelGamePlay gamePlay)) return;
             // Clamped to 0..1. Reaching 1 gives the next-level badge the current-level background.
             var percent = Mathf.Clamp(gamePlay.percent, 0, 1);
             _progressSlider.value = percent;

@@ -76,7 +76,7 @@ namespace GamePlay.HelixJump.Scripts
         /// </summary>
         private void UpdateCylinderActive()
         {
-            var level = global::HelixJump.PlayerModel.instance.curLevel.Value;
+            var level = PlayerModel.instance.curLevel.Value;
             if (Application.platform == RuntimePlatform.Android)
             {
                 _cylinder.gameObject.SetActive(level >= _showCylinderAndroidLevel);
@@ -193,7 +193,7 @@ namespace GamePlay.HelixJump.Scripts
             _ball.transform.Find("Mesh").localScale = _ballOriginScale;
             _floorGroup.localRotation = Quaternion.identity;
 
-            _cylinder.transform.position = _cylinderOriginPos;
+            _cylinder.position = _cylinderOriginPos;
             _camera.position = _cameraOriginPos;
 
             // Clear comes after the camera and ball are moved back but before Ball.Reset, so
@@ -460,7 +460,7 @@ namespace GamePlay.HelixJump.Scripts
             {
                 // With no floor left to cross, the line moves to the last child, which is the end
                 // floor once it has been loaded.
-                _crossJudgePosY = _floorGroup.transform.LastChild().transform.position.y;
+                _crossJudgePosY = _floorGroup.LastChild().position.y;
                 return true;
             }
 
@@ -522,7 +522,7 @@ namespace GamePlay.HelixJump.Scripts
                 }
             }
 
-            pos = _cylinder.transform.position;
+            pos = _cylinder.position;
             pos.y = posY + _cylinderOriginPos.y - _topFloorPos.position.y;
             if (withTween)
             {
@@ -569,7 +569,7 @@ namespace GamePlay.HelixJump.Scripts
             // Camera and cylinder move by the ball's change in height, so they keep the gap they
             // had when following began.
             _camera.Translate(0, deltaPosY, 0);
-            _cylinder.transform.Translate(0, deltaPosY, 0);
+            _cylinder.Translate(0, deltaPosY, 0);
             _lastBallPosY = curBallPosY;
         }
 

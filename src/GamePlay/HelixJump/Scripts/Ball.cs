@@ -146,9 +146,9 @@ namespace GamePlay.HelixJump.Scripts
 
             onCollisionEnter?.Invoke(other);
 
-            if (!this._animator.enabled)
+            if (!_animator.enabled)
             {
-                this._animator.enabled = true;
+                _animator.enabled = true;
             }
         }
 

@@ -24,8 +24,7 @@ namespace GamePlay.HelixJump.Scripts
 
         protected override SpriteRenderer CreateInstance()
         {
-            var instance = GameObject.Instantiate(_origin);
-            return instance;
+            return GameObject.Instantiate(_origin);
         }
 
         protected override void OnBeforeRent(SpriteRenderer instance)

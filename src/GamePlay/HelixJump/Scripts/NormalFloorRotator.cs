@@ -19,8 +19,7 @@ namespace GamePlay.HelixJump.Scripts
         {
             var baseAngle = _floorRandomAngles[UnityEngine.Random.Range(0, _floorRandomAngles.Length)];
             var additionalAngle = _floorAdditionalRandomAngles[UnityEngine.Random.Range(0, _floorAdditionalRandomAngles.Length)];
-            var ret = baseAngle + additionalAngle;
-            return Quaternion.Euler(0, ret, 0);
+            return Quaternion.Euler(0, baseAngle + additionalAngle, 0);
         }
     }
 }

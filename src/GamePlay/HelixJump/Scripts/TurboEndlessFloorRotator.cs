@@ -9,7 +9,7 @@ namespace GamePlay.HelixJump.Scripts
         {
             // Range grows with floor count, e.g. 25 / 10 = 2.5, which RoundToInt rounds to even,
             // giving 2.
-            return Mathf.RoundToInt((float)serialNum / (float)_rotationMiddleFactor);
+            return Mathf.RoundToInt((float)serialNum / _rotationMiddleFactor);
         }
     }
 

@@ -14,8 +14,7 @@ namespace GamePlay.HelixJump.Scripts
         public Floor Create()
         {
             var index = UnityEngine.Random.Range(0, _floors.Length);
-            var floor = _floors[index];
-            return floor.RentFromPool();
+            return _floors[index].RentFromPool();
         }
     }
 
