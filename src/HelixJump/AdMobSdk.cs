@@ -201,13 +201,12 @@ namespace HelixJump
         }
 
         /// <summary>
-        /// Retries by method name through Invoke. Renaming ReloadInterstitialAd without updating
-        /// this string stops the retry and raises no compile error.
+        /// Retries by method name through Invoke.
         /// </summary>
         private void OnInterstitialAdFailToLoad(object sender, AdFailedToLoadEventArgs e)
         {
             Debug.LogFormat("-----> InterstitalAd load fail : {0}", e.Message);
-            Invoke("ReloadInterstitialAd", _interstitialRetryInterval);
+            Invoke(nameof(ReloadInterstitialAd), _interstitialRetryInterval);
         }
 
         private void ReloadInterstitialAd()
@@ -231,7 +230,7 @@ namespace HelixJump
         private void OnBannerAdFailToLoad(object sender, AdFailedToLoadEventArgs e)
         {
             Debug.LogFormat("-----> BannerAd load fail : {0}", e.Message);
-            Invoke("ReloadBannerAd", _bannerRetryInterval);
+            Invoke(nameof(ReloadBannerAd), _bannerRetryInterval);
         }
 
         private void ReloadBannerAd()
@@ -242,7 +241,7 @@ namespace HelixJump
         private void OnRewardAdFailToLoad(object sender, AdFailedToLoadEventArgs e)
         {
             Debug.LogFormat("-----> RewardBaseVideoAd load fail : {0}", e.Message);
-            Invoke("ReloadRewardAd", _rewardedVideoRetryInterval);
+            Invoke(nameof(ReloadRewardAd), _rewardedVideoRetryInterval);
         }
 
         private void ReloadRewardAd()

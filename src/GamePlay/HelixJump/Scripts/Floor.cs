@@ -115,8 +115,7 @@ namespace GamePlay.HelixJump.Scripts
                 rb.angularVelocity = dir * angularScale;
                 rb.interpolation = RigidbodyInterpolation.Extrapolate;
             }
-            // The string must match the method name Recycle.
-            Invoke("Recycle", duration);
+            Invoke(nameof(Recycle), duration);
         }
 
         /// <summary>
